@@ -156,7 +156,7 @@ namespace RalroDex
         {
             get
             {
-                return this.m_node.Type();
+                return (NodeType)this.m_node.Type();
             }
         }
 
@@ -164,7 +164,7 @@ namespace RalroDex
         {
             get
             {
-                return this.m_node.Access();
+                return (Access)this.m_node.Access();
             }
         }
 
@@ -175,7 +175,7 @@ namespace RalroDex
         {
             get
             {
-                Access access = this.m_node.Access();
+                Access access = (Access)this.m_node.Access();
                 return (Access.RO == access) || (Access.RW == access);
             }
         }
@@ -187,7 +187,7 @@ namespace RalroDex
         {
             get
             {
-                Access access = this.m_node.Access();
+                Access access = (Access)this.m_node.Access();
                 return (Access.WO == access) || (Access.RW == access);
             }
         }

@@ -38,7 +38,7 @@ namespace CLComm
 
         public static string GetErrorText(CLAllSerial.ErrorCodes ErrorCode)
         {
-            return ManagedCLCommCLAllSerial.getErrorText(ErrorCode);
+            return ManagedCLCommCLAllSerial.getErrorText((ManagedCLErrors)ErrorCode);
         }
 
         public static uint GetNumPorts()
@@ -356,7 +356,7 @@ namespace CLComm
 
         public void SetBaudRate(CLAllSerial.BaudRates BaudRate)
         {   
-            m_port.setBaudRate(BaudRate);
+            m_port.setBaudRate((ManagedCLBaudRate)BaudRate);
         }
 
 
@@ -366,7 +366,7 @@ namespace CLComm
         public void BFSerialSettings(CLAllSerial.BaudRates baudRate, CLAllSerial.DataBits dataBits, CLAllSerial.Parity parity , CLAllSerial.StopBits stopBits)
         {
 
-            m_port.bfSerialSettings(baudRate, dataBits, parity, stopBits);
+            m_port.bfSerialSettings((ManagedCLBaudRate)baudRate, (ManagedCLDataBits)dataBits, (ManagedCLParity)parity, (ManagedCLStopBits)stopBits);
             
         } 
 
@@ -406,7 +406,7 @@ namespace CLComm
 
         public CLAllSerial.BaudRates BFGetBaudRate()
         {
-            return m_port.bfGetBaudRate();
+            return (CLAllSerial.BaudRates)m_port.bfGetBaudRate();
         }
 
 

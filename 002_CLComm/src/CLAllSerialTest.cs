@@ -36,11 +36,10 @@ namespace CLComm
 
 
         [Test]
-        [ExpectedException(typeof(ApplicationException))]
         public void InvalidInitIndexTest()
         {
             // Call Init the port with an index that can't be valid.
-            CL.SerialInit(100);
+            Assert.Throws<ApplicationException>(() => CL.SerialInit(100));
         }
 
         [Test]

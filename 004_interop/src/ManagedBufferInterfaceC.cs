@@ -411,7 +411,7 @@ public partial class ManagedCircular : ManagedBufferInterface
 
 
     /// <summary>
-    /// The mode is only stored in the field here. Nothing in this method passes it to native code.
+    /// The mode is stored here and handed to native by Setup, so it is set before Setup.
     /// </summary>
     public override void SetCircularErrorMode(UInt32 ErrorMode)
 	{
