@@ -803,9 +803,16 @@ public static unsafe partial class Module1
 	/// Answers an inquiry from the frame geometry and the board's model; ErrInquiry for an unknown
 	/// one.
 	/// </summary>
-	public static uint GetBoardInfo(BufferInterface* buffer, uint inquiry)
+	public static int GetBoardInfo(BufferInterface* buffer, uint inquiry, uint* value)
 	{
-		Board board = Acq(buffer).Board;
+		*value = BoardInfo(Acq(buffer).Board, inquiry);
+		return *value == Unknown ? ErrInquiry : 0;
+	}
+
+	private const uint Unknown = 0xFFFFFFFF;
+
+	private static uint BoardInfo(Board board, uint inquiry)
+	{
 		switch (inquiry)
 		{
 		case 1:				// Model
@@ -836,7 +843,7 @@ public static unsafe partial class Module1
 		case 0x10008:		// DisplayFrameSize
 			return Acquisition.FrameBytes;
 		default:
-			return unchecked((uint)ErrInquiry);
+			return Unknown;
 		}
 	}
 
@@ -920,15 +927,13 @@ public static unsafe partial class Module1
 		return Acq(buffer).QueueSize;
 	}
 
-	public static int RegisterPoke(BufferInterface* buffer, uint reg, uint value)
+	public static void RegisterPoke(BufferInterface* buffer, uint reg, uint value)
 	{
 		Acq(buffer).Board.Poke(reg, value);
-		return 0;
 	}
 
-	public static int RegisterPeek(BufferInterface* buffer, uint reg, uint* value)
+	public static uint RegisterPeek(BufferInterface* buffer, uint reg)
 	{
-		*value = Acq(buffer).Board.Peek(reg);
-		return 0;
+		return Acq(buffer).Board.Peek(reg);
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 public abstract partial class ManagedBufferInterface
 {
@@ -29,15 +30,40 @@ public abstract partial class ManagedBufferInterface
 	private unsafe void BFRegPokeManaged(UInt32 reg, UInt32 val)
 	{
 		ThrowIfNoBase();
-		NativeResult.Check(Module1.RegisterPoke(m_pUnmanagedBase, reg, val));
+		Module1.RegisterPoke(m_pUnmanagedBase, reg, val);
 	}
 
 	private unsafe UInt32 BFRegPeekManaged(UInt32 reg)
 	{
-		UInt32 val;
 		ThrowIfNoBase();
-		NativeResult.Check(Module1.RegisterPeek(m_pUnmanagedBase, reg, &val));
-		return val;
+		return Module1.RegisterPeek(m_pUnmanagedBase, reg);
+	}
+
+	/// <summary>
+	/// Sets up with the first NumberOfBuffers pointers of the list as the buffers.
+	/// </summary>
+	protected unsafe void SetupFromList(List<IntPtr> BufPtrList, UInt32 NumberOfBuffers, UInt32 Options)
+	{
+		fixed (IntPtr* memory = BufPtrList.GetRange(0, (int)NumberOfBuffers).ToArray())
+		{
+			Setup((Byte**)memory, NumberOfBuffers, Options);
+		}
+	}
+
+	/// <summary>
+	/// Gives 0 and fills BufInfo with the oldest buffer done, or the ManagedFrameDoneReturns code
+	/// when the acquisition has stopped, been aborted or been cleaned up.
+	/// </summary>
+	protected unsafe UInt32 WaitForFrame(UInt32 Timeout, ManBufferInfo BufInfo)
+	{
+		BufferAcquisition.BufferInfo info;
+		int code = Module1.WaitForFrame(m_pUnmanagedBase, Timeout, &info);
+		NativeResult.Check(code);
+		if (code == 0)
+		{
+			CopyBufferInfo(&info, BufInfo);
+		}
+		return (UInt32)code;
 	}
 
 	/// <summary>

@@ -15,15 +15,9 @@ public partial class ManagedCircular
 		Init();
 	}
 
-	/// <summary>
-	/// Uses the first NumberOfBuffers pointers of the list as the buffers.
-	/// </summary>
-	public override unsafe void Setup(List<IntPtr> BufPtrList, UInt32 NumberOfBuffers, UInt32 Options)
+	public override void Setup(List<IntPtr> BufPtrList, UInt32 NumberOfBuffers, UInt32 Options)
 	{
-		fixed (IntPtr* memory = BufPtrList.GetRange(0, (int)NumberOfBuffers).ToArray())
-		{
-			Setup((Byte**)memory, NumberOfBuffers, Options);
-		}
+		SetupFromList(BufPtrList, NumberOfBuffers, Options);
 	}
 
 	public override unsafe void Setup(Byte** MemPtrArray, UInt32 NumberOfBuffers, UInt32 Options)
@@ -61,16 +55,9 @@ public partial class ManagedCircular
 	/// Gives 0 and fills BufInfo with the oldest queued buffer, or the ManagedFrameDoneReturns
 	/// code when the acquisition has stopped, been aborted or been cleaned up.
 	/// </summary>
-	public override unsafe UInt32 WaitForFrameDone(UInt32 Timeout, ManBufferInfo BufInfo)
+	public override UInt32 WaitForFrameDone(UInt32 Timeout, ManBufferInfo BufInfo)
 	{
-		BufferAcquisition.BufferInfo info;
-		int code = Module1.WaitForFrame(m_pUnmanagedBase, Timeout, &info);
-		NativeResult.Check(code);
-		if (code == 0)
-		{
-			CopyBufferInfo(&info, BufInfo);
-		}
-		return (UInt32)code;
+		return WaitForFrame(Timeout, BufInfo);
 	}
 
 	/// <summary>
