@@ -692,7 +692,6 @@ public static unsafe partial class Module1
 	/// </summary>
 	internal const uint ErrOverwrite = 0x20001;
 
-	private const int BoardNotFound = -1001;
 	private const uint Mono8 = 0x01080001;
 	private const uint Lut8And12 = 0x1034;
 	/// <summary>The board's acquisition time-out, in milliseconds.</summary>
@@ -708,7 +707,7 @@ public static unsafe partial class Module1
 		Board found = Board.Find(board);
 		if (found == null)
 		{
-			return BoardNotFound;
+			return ErrNoBoard;
 		}
 		*sequence = Native.New<SequenceInterface>(new SequenceAcquisition(found));
 		return 0;
@@ -719,7 +718,7 @@ public static unsafe partial class Module1
 		Board found = Board.Find(board);
 		if (found == null)
 		{
-			return BoardNotFound;
+			return ErrNoBoard;
 		}
 		*circular = Native.New<CircularInterface>(new CircularAcquisition(found));
 		return 0;

@@ -98,7 +98,7 @@ public static unsafe partial class Module1
 	{
 		if (board == null)
 		{
-			return -1001;
+			return ErrNoBoard;
 		}
 		if (board.SerialIndex < 0)
 		{

@@ -41,7 +41,7 @@ public static unsafe partial class Module1
 	{
 		if (board == null)
 		{
-			return -1001;
+			return ErrNoBoard;
 		}
 		Native.State<CxpDevice>(device).Board = board;
 		return 0;

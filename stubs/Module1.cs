@@ -12,6 +12,8 @@ using System.Runtime.InteropServices;
 /// </summary>
 public static unsafe partial class Module1
 {
+	// A board number, or a switch and connector, that is not in the table.
+	internal const int ErrNoBoard = -1001;
 	// The stand-in's own codes, for failures that no code of the interop layer names.
 	internal const int ErrNotOpen = -20001;
 	internal const int ErrNotCxp = -20002;
@@ -48,7 +50,7 @@ public static unsafe partial class Module1
 		{ -10098, "The library could not be loaded." },
 		{ -10099, "The function does not exist in the library." },
 		{ -1000, "The board has no serial port." },
-		{ -1001, "The board does not exist." },
+		{ ErrNoBoard, "The board does not exist." },
 		{ -1008, "The baud rate is not valid." },
 		{ -1009, "The number of data bits is not valid." },
 		{ -1010, "The parity is not valid." },

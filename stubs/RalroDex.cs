@@ -56,8 +56,6 @@ namespace RalroDex
 	/// <summary>A device: the board it has open, or null while closed.</summary>
 	internal sealed unsafe class DeviceState
 	{
-		private const int BoardDoesNotExist = -1001;
-
 		internal Board Board;
 
 		internal static int Open(Device* device, Board board)
@@ -69,7 +67,7 @@ namespace RalroDex
 			}
 			if (board == null)
 			{
-				return BoardDoesNotExist;
+				return Module1.ErrNoBoard;
 			}
 			state.Board = board;
 			return 0;
@@ -604,10 +602,9 @@ public static unsafe partial class Module1
 		return Array.TrueForAll(Board.All, board => board.NodeMap.Length > 0);
 	}
 
-	public static int GetRalroDexBoardCount(out uint count)
+	public static uint GetRalroDexBoardCount()
 	{
-		count = (uint)Board.All.Length;
-		return 0;
+		return (uint)Board.All.Length;
 	}
 
 	/// <summary>A device, closed; @delete frees it.</summary>
@@ -639,14 +636,13 @@ public static unsafe partial class Module1
 	}
 
 	/// <summary>Closes the device; closing a closed one does nothing. Its nodes stop being valid.</summary>
-	public static int CloseDevice(RalroDex.Device* device)
+	public static void CloseDevice(RalroDex.Device* device)
 	{
 		DeviceState state = Native.State<DeviceState>(device);
 		if (state != null)
 		{
 			state.Board = null;
 		}
-		return 0;
 	}
 
 	public static bool IsDeviceOpen(RalroDex.Device* device)

@@ -32,9 +32,7 @@ public class ManagedRalroDexDevice : IDisposable
 
 	public static unsafe System.UInt32 BoardCount()
 	{
-		System.UInt32 count;
-		NativeResult.Check(Module1.GetRalroDexBoardCount(out count));
-		return count;
+		return Module1.GetRalroDexBoardCount();
 	}
 
 	public unsafe void Open(System.UInt32 BoardNumber)
@@ -57,7 +55,7 @@ public class ManagedRalroDexDevice : IDisposable
 
 	public unsafe void Close()
 	{
-		NativeResult.Check(Module1.CloseDevice(m_device));
+		Module1.CloseDevice(m_device);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
