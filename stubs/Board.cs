@@ -1,4 +1,4 @@
-// Stand-in for the frame grabber boards (see README.md and ../shared/STANDIN.md): two boards,
+// Stand-in for the frame grabber boards (see README.md): two boards,
 // each with a camera, that live in memory while the process runs.
 using System;
 using System.Runtime.InteropServices;

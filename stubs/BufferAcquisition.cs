@@ -1,4 +1,4 @@
-// Stand-in for the SDK's frame acquisition and the boards' cameras (see ../shared/STANDIN.md,
+// Stand-in for the SDK's frame acquisition and the boards' cameras (see README.md,
 // Acquisition). Nothing runs in the background: each call first brings the acquisition up to the
 // present, a frame for every 10 ms since capture started, so what it answers follows from the
 // clock and from what was set.
@@ -799,13 +799,12 @@ public static unsafe partial class Module1
 	}
 
 	/// <summary>
-	/// Answers an inquiry from the frame geometry and the board's model; ErrInquiry for an unknown
-	/// one.
+	/// Answers an inquiry from the frame geometry and the board's model; Unknown for an unknown
+	/// one, with no error.
 	/// </summary>
-	public static int GetBoardInfo(BufferInterface* buffer, uint inquiry, uint* value)
+	public static uint GetBoardInfo(BufferInterface* buffer, uint inquiry)
 	{
-		*value = BoardInfo(Acq(buffer).Board, inquiry);
-		return *value == Unknown ? ErrInquiry : 0;
+		return BoardInfo(Acq(buffer).Board, inquiry);
 	}
 
 	private const uint Unknown = 0xFFFFFFFF;

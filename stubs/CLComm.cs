@@ -1,4 +1,4 @@
-// Stand-in for the native Camera Link serial library (see README.md and ../shared/STANDIN.md):
+// Stand-in for the native Camera Link serial library (see README.md):
 // one port, on board 0, wired in loopback, so that what is written arrives in its own input.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the native CoaXPress register access (see README.md and ../shared/STANDIN.md):
+// Stand-in for the native CoaXPress register access (see README.md):
 // each link of a CoaXPress board is a 64 KiB register space in memory, zero at power-up.
 using System;
 using System.Buffers.Binary;

@@ -1,5 +1,5 @@
 // Stand-in for the native SDK that drives the frame grabbers; neither it nor a board can be had
-// here (see README.md and ../shared/STANDIN.md). In memory and deterministic: what it gives back
+// here (see README.md). In memory and deterministic: what it gives back
 // comes from what was set, written or captured.
 using System;
 using System.Collections.Generic;
@@ -30,7 +30,6 @@ public static unsafe partial class Module1
 	internal const int ErrNotSetUp = -20020;
 	internal const int ErrSetUp = -20021;
 	internal const int ErrBufferNumber = -20022;
-	internal const int ErrInquiry = -20023;
 	internal const int ErrArgument = -20024;
 
 	private static readonly Dictionary<int, string> s_errorTexts = new Dictionary<int, string>
@@ -71,7 +70,6 @@ public static unsafe partial class Module1
 		{ ErrNotSetUp, "The acquisition is not set up." },
 		{ ErrSetUp, "The acquisition is already set up." },
 		{ ErrBufferNumber, "The buffer number is out of range." },
-		{ ErrInquiry, "The inquiry parameter is not known." },
 		{ ErrArgument, "An argument is not valid." },
 	};
 

@@ -1,4 +1,4 @@
-// Stand-in for the SDK's camera-feature part (see ../shared/STANDIN.md): each board's camera has a
+// Stand-in for the SDK's camera-feature part (see README.md): each board's camera has a
 // node map that lives in memory while the process runs; devices open boards and hand out nodes.
 using System;
 using System.Globalization;
@@ -528,7 +528,7 @@ namespace RalroDex
 		}
 	}
 
-	/// <summary>The camera's node map, as ../shared/STANDIN.md gives it.</summary>
+	/// <summary>The camera's node map, as README.md describes it.</summary>
 	internal static class CameraMap
 	{
 		internal static MapNode[] New()

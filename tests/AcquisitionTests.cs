@@ -79,7 +79,7 @@ public class AcquisitionTests
         Assert.AreEqual(640, seq.GetBoardInfo((uint)ManagedInquireParams.XSize));
         Assert.AreEqual(480, seq.GetBoardInfo((uint)ManagedInquireParams.YSize));
         Assert.AreEqual(640 * 480, seq.GetBoardInfo((uint)ManagedInquireParams.FrameSize));
-        Assert.Throws<ApplicationException>(() => seq.GetBoardInfo(2));
+        Assert.AreEqual(0xFFFFFFFF, seq.GetBoardInfo(2));
         Assert.AreEqual(6, seq.GetMajorVersion());
         Assert.AreEqual(0x401, seq.GetMinorVersion());
         Assert.AreNotEqual(IntPtr.Zero, seq.GetBoardHandle());

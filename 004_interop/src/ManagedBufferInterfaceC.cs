@@ -65,9 +65,7 @@ public abstract partial class ManagedBufferInterface : System.IDisposable
     public unsafe System.UInt32 GetBoardInfo(System.UInt32 brdInqVar) 
 	{
 		ThrowIfNoBase();
-		System.UInt32 value;
-		NativeResult.Check(Module1.GetBoardInfo(m_pUnmanagedBase, brdInqVar, &value));
-		return value;
+		return Module1.GetBoardInfo(m_pUnmanagedBase,brdInqVar);
 	}
 
 
