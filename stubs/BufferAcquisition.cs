@@ -1,5 +1,5 @@
-// Stand-in for the SDK's frame acquisition and the boards' cameras (see README.md,
-// Acquisition). Nothing runs in the background: each call first brings the acquisition up to the
+// Stand-in for the SDK's frame acquisition and the boards' cameras (see README.md).
+// Nothing runs in the background: each call first brings the acquisition up to the
 // present, a frame for every 10 ms since capture started, so what it answers follows from the
 // clock and from what was set.
 using System;
