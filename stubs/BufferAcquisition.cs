@@ -798,19 +798,15 @@ public static unsafe partial class Module1
 		Acq(buffer).Close();
 	}
 
+	private const uint Unknown = 0xFFFFFFFF;
+
 	/// <summary>
 	/// Answers an inquiry from the frame geometry and the board's model; Unknown for an unknown
 	/// one, with no error.
 	/// </summary>
 	public static uint GetBoardInfo(BufferInterface* buffer, uint inquiry)
 	{
-		return BoardInfo(Acq(buffer).Board, inquiry);
-	}
-
-	private const uint Unknown = 0xFFFFFFFF;
-
-	private static uint BoardInfo(Board board, uint inquiry)
-	{
+		Board board = Acq(buffer).Board;
 		switch (inquiry)
 		{
 		case 1:				// Model
