@@ -63,5 +63,14 @@ namespace CXPReg
             Assert.Throws<ApplicationException>(() => CXP.CXPReadReg(4, 0x100));
             Assert.Throws<ApplicationException>(() => CXP.CXPReadData(0xFFFE, 4));
         }
+
+        [Test]
+        public void SecondDisposeReleasesNothing()
+        {
+            ManagedCXPRegDevice Managed = new ManagedCXPRegDevice();
+            Managed.open(1);
+            Managed.Dispose();
+            Assert.DoesNotThrow(() => Managed.Dispose());
+        }
     }
 }

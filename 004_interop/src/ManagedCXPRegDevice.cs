@@ -110,8 +110,8 @@ public class ManagedCXPRegDevice : IDisposable
 	}
 
 	/// <summary>
-	/// Closes the device before freeing it. A null pointer means nothing was opened, so nothing is
-	/// released.
+	/// Closes the device before freeing it. The pointer is cleared after, so a second Dispose
+	/// releases nothing.
 	/// </summary>
 	private unsafe void destroy()
 	{
@@ -119,6 +119,7 @@ public class ManagedCXPRegDevice : IDisposable
 		{
 			Module1.CloseCxpDevice(m_device);
 			Module1.@delete((void*)m_device);
+			m_device = null;
 		}
 	}
 

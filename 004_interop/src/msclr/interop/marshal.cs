@@ -103,10 +103,11 @@ namespace msclr.interop
 		private void FreeString()
 		{
 			// A zero handle means nothing was allocated, so there is nothing to free. The handle
-			// is not reset after freeing.
+			// is reset after freeing, so a second Dispose frees nothing.
 			if (_ip != IntPtr.Zero)
 			{
 				Marshal.FreeHGlobal(_ip);
+				_ip = IntPtr.Zero;
 			}
 		}
 
