@@ -45,16 +45,8 @@ namespace CLComm
         [Test]
         public void VerityExeptionMessageTest()
         {
-            try
-            {
-                CL.SerialInit(100);
-            }
-            catch (System.Exception Exception)
-            {
-                // The assert sits only in the catch, so this test also passes when no exception is
-                // thrown.
-                Assert.AreEqual ("Not a valid index." , Exception.Message);
-            }
+            Exception Exception = Assert.Catch(() => CL.SerialInit(100));
+            Assert.AreEqual ("Not a valid index." , Exception.Message);
         }
 
 
@@ -65,16 +57,10 @@ namespace CLComm
             CL.SerialInit(portNumber);
 
             // Try to open a port with the same index as currently open port, asserting we get an exception.
-            try
-            {
-                // A second init with the same index must fail while the first is still open; the
-                // port stays open until TearDown closes it.
-                CL.SerialInit(portNumber);
-            }
-            catch (System.Exception Exception)
-            {
-                Assert.AreEqual("Port is valid but cannot be opened because it is in use." , Exception.Message);
-            }
+            // A second init with the same index must fail while the first is still open; the
+            // port stays open until TearDown closes it.
+            Exception Exception = Assert.Catch(() => CL.SerialInit(portNumber));
+            Assert.AreEqual("Port is valid but cannot be opened because it is in use." , Exception.Message);
         }
 
 
@@ -151,19 +137,13 @@ namespace CLComm
             CL.SerialWrite(StringToWrite, 100);
 
             // Read one byte more than was written
-            try
-            {
-                // Asking for one byte more than was sent forces the read to wait out the full 1000
-                // ms timeout.
-                ReadString = CL.SerialRead(BufferSize+1, 1000);
-            }
-            catch (System.Exception Exception)
-            {
-                Assert.AreEqual("Operation not completed within specified timeout period." , Exception.Message);
-                // The assignment never completes when the read throws, so ReadString keeps its
-                // starting empty value.
-                Assert.AreEqual("", ReadString);
-            }
+            // Asking for one byte more than was sent forces the read to wait out the full 1000
+            // ms timeout.
+            Exception Exception = Assert.Catch(() => ReadString = CL.SerialRead(BufferSize+1, 1000));
+            Assert.AreEqual("Operation not completed within specified timeout period." , Exception.Message);
+            // The assignment never completes when the read throws, so ReadString keeps its
+            // starting empty value.
+            Assert.AreEqual("", ReadString);
 
         }
 
@@ -386,16 +366,9 @@ namespace CLComm
         public void GetBaudRatesInvalidSerialPointer()
         {
 
-            try
-            {
-                // No init call comes before this, so the port has no valid serial reference.
-                CL.GetSupportedBaudRates();
-                
-            }
-            catch (System.Exception Exception)
-            {
-                Assert.AreEqual("The serial reference is not valid.", Exception.Message);
-            }
+            // No init call comes before this, so the port has no valid serial reference.
+            Exception Exception = Assert.Catch(() => CL.GetSupportedBaudRates());
+            Assert.AreEqual("The serial reference is not valid.", Exception.Message);
 
         }
 
@@ -450,17 +423,8 @@ namespace CLComm
         public void SetBaudInvalidSeralRef()
         {
 
-            try
-            {
-
-                 CL.SetBaudRate(CLAllSerial.BaudRates.CL_BAUDRATE_9600);
-                    
-            }
-
-            catch (System.Exception Exception)
-            {
-                Assert.AreEqual("The serial reference is not valid.", Exception.Message);
-            }
+            Exception Exception = Assert.Catch(() => CL.SetBaudRate(CLAllSerial.BaudRates.CL_BAUDRATE_9600));
+            Assert.AreEqual("The serial reference is not valid.", Exception.Message);
         }
 
 
@@ -477,18 +441,10 @@ namespace CLComm
 
             // There are 8 supported baud rates from 9600 to 921600 and each is shifted one place to the left.  
             // Try to set it to a baud rate not supported.  (In this case 921600 is supposed to be not supported.)
-            try
-            {
-
-                // 921600 sits outside the 0x3F set this card reports, so the call should be
-                // refused.
-                CL.SetBaudRate(CLAllSerial.BaudRates.CL_BAUDRATE_921600);
-                    
-            }
-            catch (System.Exception Exception)
-            {
-                Assert.AreEqual("Requested baud rate not supported by this interface.", Exception.Message);
-            }
+            // 921600 sits outside the 0x3F set this card reports, so the call should be
+            // refused.
+            Exception Exception = Assert.Catch(() => CL.SetBaudRate(CLAllSerial.BaudRates.CL_BAUDRATE_921600));
+            Assert.AreEqual("Requested baud rate not supported by this interface.", Exception.Message);
         }
 
         [Test]
@@ -500,17 +456,9 @@ namespace CLComm
 
 
             // Try to set it to a baud rate flag that doesn't exist.
-            try
-            {
-
-                // 512 is bit 9, which no member of BaudRates defines.
-                CL.SetBaudRate((CLAllSerial.BaudRates)512);
-               
-            }
-            catch (System.Exception Exception)
-            {
-                Assert.AreEqual("Requested baud rate not supported by this interface.", Exception.Message);
-            }
+            // 512 is bit 9, which no member of BaudRates defines.
+            Exception Exception = Assert.Catch(() => CL.SetBaudRate((CLAllSerial.BaudRates)512));
+            Assert.AreEqual("Requested baud rate not supported by this interface.", Exception.Message);
         }
 
 
