@@ -97,33 +97,28 @@ public abstract partial class ManagedBufferInterface : System.IDisposable
 
     [return: MarshalAs(UnmanagedType.U1)]
 	public unsafe System.Boolean GetAcqStartFlag() {
-		Boolean bRes = true;
 		ThrowIfNoBase();
-		// bRes is always true, so this returns the native result compared against zero.
-		return bRes ? Module1.IsBufferOverrun(m_pUnmanagedBase) != 0 : false;	
+		return Module1.IsBufferOverrun(m_pUnmanagedBase) != 0;	
 	}
 
 
     [return: MarshalAs(UnmanagedType.U1)]
 	public unsafe System.Boolean GetAcqStopFlag() {
-		Boolean bRes = true;
 		ThrowIfNoBase();
-		return bRes ? Module1.IsBufferRunning(m_pUnmanagedBase) != 0 : false;	
+		return Module1.IsBufferRunning(m_pUnmanagedBase) != 0;	
 	}
 
     [return: MarshalAs(UnmanagedType.U1)]
 	public unsafe System.Boolean GetAcqAbortFlag() {
-		Boolean bRes = true;
 		ThrowIfNoBase();
-		return bRes ? Module1.IsBufferReady(m_pUnmanagedBase) != 0 : false;			
+		return Module1.IsBufferReady(m_pUnmanagedBase) != 0;			
 	}
 
 
     [return: MarshalAs(UnmanagedType.U1)]
 	public unsafe System.Boolean GetAcqPauseFlag() {
-		Boolean bRes = true;
 		ThrowIfNoBase();
-		return bRes ? Module1.GetAcqPauseFlag(m_pUnmanagedBase) != 0 : false;
+		return Module1.GetAcqPauseFlag(m_pUnmanagedBase) != 0;
 	}
 
 
