@@ -73,7 +73,7 @@ public abstract partial class ManagedBufferInterface : System.IDisposable
 	/// This does not call ThrowIfNoBase, unlike its neighbours.
 	/// </summary>
 	public unsafe System.IntPtr GetBoardHandle() {	
-		return new System.IntPtr((void*)GetBoardHandleInternal());
+		return new System.IntPtr(GetBoardHandleInternal());
 	}
 
 

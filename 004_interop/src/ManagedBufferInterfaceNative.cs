@@ -12,7 +12,7 @@ public abstract partial class ManagedBufferInterface
 		if (m_pUnmanagedBase != null)
 		{
 			NativeResult.Check(Module1.CleanupAcquisition(m_pUnmanagedBase));
-			Module1.@delete((void*)m_pUnmanagedBase);
+			Module1.@delete(m_pUnmanagedBase);
 			m_pUnmanagedSeqClass = null;
 			m_pUnmanagedCirClass = null;
 			m_pUnmanagedBase = null;

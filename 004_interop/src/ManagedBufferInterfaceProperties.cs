@@ -25,7 +25,7 @@ public class ManagedBufferInterfaceProperties
 	public unsafe ManagedBufferInterfaceProperties op_Assign(ManagedBufferInterfaceProperties other)
 	{
 		// Self-assignment is skipped. Otherwise the pointer is shared, not duplicated.
-		if ((object)this != (object)other)
+		if (this != other)
 		{
 			m_properties = other.m_properties;
 		}

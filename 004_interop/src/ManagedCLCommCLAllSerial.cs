@@ -17,7 +17,7 @@ public partial class ManagedCLCommCLAllSerial : IDisposable
 		if (m_clAllSerial != null)
 		{
 			Module1.CloseSerialPort(m_clAllSerial);
-			Module1.@delete((void*)m_clAllSerial);
+			Module1.@delete(m_clAllSerial);
 			m_clAllSerial = null;
 		}
 	}

@@ -118,7 +118,7 @@ public class ManagedCXPRegDevice : IDisposable
 		if (m_device != null)
 		{
 			Module1.CloseCxpDevice(m_device);
-			Module1.@delete((void*)m_device);
+			Module1.@delete(m_device);
 			m_device = null;
 		}
 	}

@@ -110,7 +110,7 @@ public class ManagedRalroDexDevice : IDisposable
 		if (m_device != null)
 		{
 			Module1.CloseDevice(m_device);
-			Module1.@delete((void*)m_device);
+			Module1.@delete(m_device);
 			m_device = null;
 		}
 	}
@@ -248,7 +248,7 @@ public partial class ManagedRalroDexBaseNode : System.IDisposable {
 	/// </summary>
 	private unsafe void ReleaseNode()
 	{
-		Module1.@delete((void*)m_node);
+		Module1.@delete(m_node);
 		m_node = null;
 	}
 

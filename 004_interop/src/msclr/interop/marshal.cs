@@ -59,7 +59,7 @@ namespace msclr.interop
 
 		private unsafe void FreeOnFinalize()
 		{
-			Module1.FreeBuffer((void*)_ptr);
+			Module1.FreeBuffer(_ptr);
 		}
 
 		/// <summary>
@@ -71,7 +71,7 @@ namespace msclr.interop
 		{
 			if (disposing)
 			{
-				Module1.FreeBuffer((void*)_ptr);
+				Module1.FreeBuffer(_ptr);
 			}
 			else
 			{
