@@ -356,7 +356,7 @@ namespace CLComm
             SupportedBaudRates = (int)CL.GetSupportedBaudRates();
 
             // 0x3F is the six lowest flags, 9600 through 230400, which is what this card reports.
-            Assert.AreEqual(0x3F, (int)SupportedBaudRates);
+            Assert.AreEqual(0x3F, SupportedBaudRates);
 
         }
 
@@ -398,9 +398,9 @@ namespace CLComm
             for (int Index = 0; Index < BaudeRateArray.Length; Index++)
             {
                 // Set the baud rate then try to write and read data.  
-                if ( (SupportedBaudRates & (CLAllSerial.BaudRates)BaudeRateArray[Index]) != 0)
+                if ( (SupportedBaudRates & BaudeRateArray[Index]) != 0)
                 {
-                    CL.SetBaudRate((CLAllSerial.BaudRates)BaudeRateArray[Index]);
+                    CL.SetBaudRate(BaudeRateArray[Index]);
                     // Write the string to the port.
                     CL.SerialWrite(StringToWrite, 1000);
 
